@@ -250,7 +250,7 @@ namespace ComplianceMonitorCommunicator
             byte[] jsonBytes = Convert.FromBase64String(payload);
             payload = Encoding.UTF8.GetString(jsonBytes);
 
-            var result = JsonSerializer.Deserialize<Dictionary<string, object>>(payload, null);
+            var result = JsonSerializer.Deserialize<Dictionary<string, object>>(payload, (JsonSerializerOptions)null);
             if (result.ContainsKey("exp"))
             {
                 if (result["exp"] is JsonElement jsonElement)

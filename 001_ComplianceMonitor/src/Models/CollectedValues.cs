@@ -1,0 +1,10 @@
+namespace ComplianceMonitor.Models
+{
+    /// <summary>
+    /// Names the CollectedValues table and its rule id column.
+    /// </summary>
+    public class CollectedValues
+    {
+        public string RuleId { get; set; }
+    }
+}
