@@ -1135,7 +1135,7 @@ namespace DiscoveryAgentUpdater
 
         void CheckForManualUpdate()
         {
-            string manualUpdateFile = "manual-update\\\\" + updateFile;
+            string manualUpdateFile = Path.Combine("manual-update", updateFile);
             try
             {
                 // if manual update not required, return
@@ -1215,7 +1215,7 @@ namespace DiscoveryAgentUpdater
 
                     // stop service
                     ConsoleAndLog("Stopping service...");
-                    string res = MyUtility.ServiceStop(svcName, 5000);
+                    string res = ServiceUtility.ServiceStop(svcName, 5000);
                     ConsoleAndLog("Result: " + res);
 
                     // wait 2 seconds
@@ -1223,7 +1223,7 @@ namespace DiscoveryAgentUpdater
 
                     // start service
                     ConsoleAndLog("Starting service...");
-                    res = MyUtility.ServiceStart(svcName, 5000);
+                    res = ServiceUtility.ServiceStart(svcName, 5000);
                     ConsoleAndLog("Result: " + res);
                 }
             }
