@@ -22,20 +22,28 @@ namespace Security.Tests
         }
 
         /// <summary>
-        /// Puts the key into the program's config in EncryptionUtil's form, made with openssl as
-        /// the README shows.
+        /// Puts the key into the program's config in EncryptionUtil's form.
         /// </summary>
         public static void UseSharedKey(string plainKey)
         {
-            var openssl = Process.Start(new ProcessStartInfo("bash", "-c \"printf %s '" + plainKey + "' | openssl enc -aes-256-cbc -a -A -K 5d2a8f4c0b7e13c6a91f3e72d4b8065c1fa3e9d27b64c08e53f1a6d9b2c4e870 -iv 3c91e5a07d2f64b8e1a0c4f9726d3b58\"")
+            string encrypted = Encrypt(plainKey);
+            string config = File.ReadAllText(ConfigPath);
+            File.WriteAllText(ConfigPath, config.Replace("<value>" + SharedKey + "</value>", "<value>" + encrypted + "</value>"));
+        }
+
+        /// <summary>
+        /// The text in EncryptionUtil's form, made with openssl as the README shows.
+        /// </summary>
+        public static string Encrypt(string plainText)
+        {
+            var openssl = Process.Start(new ProcessStartInfo("bash", "-c \"printf %s '" + plainText + "' | openssl enc -aes-256-cbc -a -A -K 5d2a8f4c0b7e13c6a91f3e72d4b8065c1fa3e9d27b64c08e53f1a6d9b2c4e870 -iv 3c91e5a07d2f64b8e1a0c4f9726d3b58\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
             string encrypted = openssl.StandardOutput.ReadToEnd().Trim();
             openssl.WaitForExit();
-            string config = File.ReadAllText(ConfigPath);
-            File.WriteAllText(ConfigPath, config.Replace("<value>" + SharedKey + "</value>", "<value>" + encrypted + "</value>"));
+            return encrypted;
         }
     }
 }
