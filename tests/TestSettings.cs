@@ -36,11 +36,14 @@ namespace Security.Tests
         /// </summary>
         public static string Encrypt(string plainText)
         {
-            var openssl = Process.Start(new ProcessStartInfo("bash", "-c \"printf %s '" + plainText + "' | openssl enc -aes-256-cbc -a -A -K 5d2a8f4c0b7e13c6a91f3e72d4b8065c1fa3e9d27b64c08e53f1a6d9b2c4e870 -iv 3c91e5a07d2f64b8e1a0c4f9726d3b58\"")
+            var openssl = Process.Start(new ProcessStartInfo("openssl", "enc -aes-256-cbc -a -A -K 5d2a8f4c0b7e13c6a91f3e72d4b8065c1fa3e9d27b64c08e53f1a6d9b2c4e870 -iv 3c91e5a07d2f64b8e1a0c4f9726d3b58")
             {
                 UseShellExecute = false,
+                RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             });
+            openssl.StandardInput.Write(plainText);
+            openssl.StandardInput.Close();
             string encrypted = openssl.StandardOutput.ReadToEnd().Trim();
             openssl.WaitForExit();
             return encrypted;

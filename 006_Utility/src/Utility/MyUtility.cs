@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Management;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -170,6 +171,22 @@ namespace Utility
                 }
             }
             catch { }
+        }
+
+        /// <summary>
+        /// The WMI property as text, or defaultValue when it is missing or empty.
+        /// </summary>
+        public static string GetProperty(ManagementObject managementObject, string name, string defaultValue)
+        {
+            try
+            {
+                string value = managementObject[name]?.ToString();
+                return string.IsNullOrEmpty(value) ? defaultValue : value;
+            }
+            catch
+            {
+                return defaultValue;
+            }
         }
 
         /// <summary>
