@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 
 namespace Security.Tests
@@ -16,38 +13,22 @@ namespace Security.Tests
     public sealed class ComplianceBackend : IDisposable
     {
         public const string PlainKey = "test-shared-key";
-        private readonly Process process;
-        private readonly List<string> output = new List<string>();
+        private readonly StandIn backend;
 
         public string Folder { get; } = ProgramRunner.NewTempDir();
-        public string Url { get; }
+        public string Url { get; } = "http://127.0.0.1:" + StandIn.FreePort();
 
         public ComplianceBackend(string plainKey = PlainKey)
         {
             TestSettings.UseSharedKey(PlainKey);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var binDir = new DirectoryInfo(ProgramRunner.BinDir);
-            string dll = Path.Combine(ProgramRunner.RepoDir, "stubs", "ComplianceBackend", "bin", binDir.Parent.Name, "net10.0", "ComplianceBackend.dll");
-            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {Url} {plainKey} \"{Folder}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            });
-            process.OutputDataReceived += (s, e) => { lock (output) { if (e.Data != null) output.Add(e.Data); } };
-            process.BeginOutputReadLine();
-            for (int i = 0; i < 100 && !Listening(); i++)
-            {
-                Thread.Sleep(200);
-            }
+            string dll = Path.Combine(StandIn.BuildOutput("stubs/ComplianceBackend", "net10.0"), "ComplianceBackend.dll");
+            backend = new StandIn("dotnet", $"\"{dll}\" {Url} {plainKey} \"{Folder}\"", "listening");
         }
 
-        public List<string> Output
-        {
-            get { lock (output) { return output.ToList(); } }
-        }
+        /// <summary>
+        /// The requests it answered, each as "METHOD path -> status", and the scan results it printed.
+        /// </summary>
+        public List<string> Output => backend.Output.Where(line => line != "listening").ToList();
 
         public void WriteBenchmark(string id, string type, params (string RuleId, string Pattern)[] rules)
         {
@@ -66,26 +47,6 @@ namespace Security.Tests
             return result;
         }
 
-        private bool Listening()
-        {
-            try
-            {
-                using (var client = new TcpClient())
-                {
-                    client.Connect(new Uri(Url).Host, new Uri(Url).Port);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
-
-        public void Dispose()
-        {
-            try { process.Kill(); } catch (InvalidOperationException) { }
-            process.Dispose();
-        }
+        public void Dispose() => backend.Dispose();
     }
 }

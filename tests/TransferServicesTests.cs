@@ -3,10 +3,7 @@ using NetworkDetectiveInspector.AwsScanByIpTransferService;
 using NetworkDetectiveInspector.InDocService;
 using NetworkDetectiveInspector.ReporterTransferService;
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
 using Xunit;
@@ -101,28 +98,20 @@ namespace Security.Tests
         {
             public static BasicHttpBinding Binding => new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
 
-            private readonly Process process;
-            private readonly int port;
+            private readonly int port = StandIn.FreePort();
+            private readonly StandIn stub;
 
             public string Folder { get; } = ProgramRunner.NewTempDir();
 
             public Host()
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                string exe = Path.Combine(ProgramRunner.RepoDir, "stubs", "TransferServices", "bin", new DirectoryInfo(ProgramRunner.BinDir).Parent.Name, "net48", "TransferServices.exe");
-                process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" \"{Folder}\" {port}") { UseShellExecute = false, RedirectStandardOutput = true });
-                Assert.StartsWith("listening", process.StandardOutput.ReadLine());
+                string exe = Path.Combine(StandIn.BuildOutput("stubs/TransferServices", "net48"), "TransferServices.exe");
+                stub = new StandIn("mono", $"\"{exe}\" \"{Folder}\" {port}", "listening");
             }
 
             public EndpointAddress Address(string service) => new EndpointAddress($"http://127.0.0.1:{port}/{service}.svc");
 
-            public void Dispose()
-            {
-                try { process.Kill(); } catch (InvalidOperationException) { }
-            }
+            public void Dispose() => stub.Dispose();
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using System.Threading;
 
 namespace Security.Tests
 {
@@ -22,7 +21,7 @@ namespace Security.Tests
 
         public UpdaterInstall(string deviceId = "dev-42")
         {
-            var build = Path.Combine(ProgramRunner.RepoDir, "003_DiscoveryAgentUpdater", "bin", new DirectoryInfo(ProgramRunner.BinDir).Parent.Name, "net48");
+            var build = StandIn.BuildOutput("003_DiscoveryAgentUpdater", "net48");
             Directory.CreateDirectory(Updater);
             Directory.CreateDirectory(Bin);
             foreach (var file in Directory.GetFiles(build))
@@ -63,7 +62,7 @@ namespace Security.Tests
             info.EnvironmentVariables["PATH"] = Path.Combine(ProgramRunner.RepoDir, "stubs") + ":" + Path.Combine(ProgramRunner.RepoDir, ".tools") + ":" + Environment.GetEnvironmentVariable("PATH");
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(info).WaitForExit();
-            WaitFor(() => File.Exists(LockFile) && File.ReadAllText(LockFile).Trim() != "", 20);
+            ProgramRunner.WaitFor(() => File.Exists(LockFile) && File.ReadAllText(LockFile).Trim() != "", 20);
             Pid = int.Parse(File.ReadAllText(LockFile).Trim());
         }
 
@@ -75,24 +74,10 @@ namespace Security.Tests
         public void Stop()
         {
             Process.Start("kill", Pid.ToString()).WaitForExit();
-            WaitFor(() => !Running, 20);
+            ProgramRunner.WaitFor(() => !Running, 20);
         }
 
         public string Read(string path) => File.Exists(path) ? File.ReadAllText(path) : "";
-
-        public static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.Elapsed.TotalSeconds > seconds)
-                {
-                    return false;
-                }
-                Thread.Sleep(250);
-            }
-            return true;
-        }
 
         public void Dispose()
         {

@@ -24,7 +24,7 @@ namespace Security.Tests
                 UpdaterInstall.WriteUpdateZip(request, "2026.08.01.01");
                 install.Start();
 
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.UpdateLog).Contains("Done."), 90), install.Read(install.UpdateLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Done."), 90), install.Read(install.UpdateLog));
                 Assert.Equal("updated", File.ReadAllText(Path.Combine(install.Updater, "marker.txt")).Trim());
                 Assert.True(File.Exists(Path.Combine(install.Updater, "tmp", "update", "version.txt")));
                 Assert.Contains("installing update 2026.08.01.01", install.Read(install.UpdateLog));
@@ -42,7 +42,7 @@ namespace Security.Tests
                 File.WriteAllText(request, "Agent Service");
                 install.Start();
 
-                Assert.True(UpdaterInstall.WaitFor(() => Results(install.Read(install.UpdateLog)) == 2, 30), install.Read(install.UpdateLog));
+                Assert.True(ProgramRunner.WaitFor(() => Results(install.Read(install.UpdateLog)) == 2, 30), install.Read(install.UpdateLog));
                 string log = install.Read(install.UpdateLog);
                 Assert.Contains("Service Name: Agent Service", log);
                 Assert.True(log.IndexOf("Stopping service...") < log.IndexOf("Starting service..."));
@@ -60,7 +60,7 @@ namespace Security.Tests
                 string epwd = TestSettings.Encrypt("proxy-secret");
                 File.WriteAllText(Path.Combine(install.Bin, "proxy.settings"), $"host=proxy.example\nport=3128\nuser=bob\nepwd={epwd}\n");
                 install.Start();
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.MainLog).Contains("Proxy enabled."), 30), install.Read(install.MainLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.MainLog).Contains("Proxy enabled."), 30), install.Read(install.MainLog));
                 Assert.Contains("  Host: proxy.example", install.Read(install.MainLog));
                 Assert.Contains("  Port: 3128", install.Read(install.MainLog));
                 Assert.Contains("Creating credentials with user 'bob'...", install.Read(install.MainLog));
@@ -68,7 +68,7 @@ namespace Security.Tests
 
                 File.WriteAllText(Path.Combine(install.Bin, "proxy.settings"), "host=proxy.example\nport=http\n");
                 install.Start();
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.MainLog).Contains("Proxy not being enabled."), 30), install.Read(install.MainLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.MainLog).Contains("Proxy not being enabled."), 30), install.Read(install.MainLog));
                 Assert.DoesNotContain("Proxy enabled.", install.Read(install.MainLog));
             }
         }
@@ -79,7 +79,7 @@ namespace Security.Tests
             using (var install = new UpdaterInstall())
             {
                 install.Start();
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.MainLog).Contains("Checking for proxy settings file..."), 30));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.MainLog).Contains("Checking for proxy settings file..."), 30));
                 Assert.True(install.Running);
                 install.Stop();
                 Assert.False(install.Running);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Security.Cryptography;
 using Xunit;
 
@@ -24,7 +22,7 @@ namespace Security.Tests
                 File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
                 install.Start();
 
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
                 Assert.Equal("updated", File.ReadAllText(Path.Combine(install.Updater, "marker.txt")).Trim());
                 Assert.Contains("installing update 2026.09.01.01", install.Read(install.UpdateLog));
                 Assert.False(File.Exists(Path.Combine(install.Updater, "DiscoveryAgentUpdate.zip")));
@@ -43,7 +41,7 @@ namespace Security.Tests
                 File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
                 install.Start();
 
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
                 Assert.Contains("Update Failed. Chksums do not match.", install.Read(install.UpdateLog));
                 Assert.DoesNotContain("Running update script...", install.Read(install.UpdateLog));
                 Assert.False(File.Exists(Path.Combine(install.Updater, "marker.txt")));
@@ -61,7 +59,7 @@ namespace Security.Tests
                 File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
                 install.Start();
 
-                Assert.True(UpdaterInstall.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
                 Assert.Contains("installing update 2026.09.02.01", install.Read(install.UpdateLog));
                 Assert.Contains(server.Output, l => l.StartsWith("GET /beta/DiscoveryAgentUpdate.zip?"));
                 Assert.Contains(server.Output, l => l.StartsWith("GET /beta/DiscoveryAgentUpdate.hmacsha512?"));
@@ -71,22 +69,14 @@ namespace Security.Tests
         private sealed class UpdateServer : IDisposable
         {
             private readonly string folder = ProgramRunner.NewTempDir();
-            private readonly Process process;
-            private readonly List<string> output = new List<string>();
+            private readonly StandIn server;
 
             public UpdateServer()
             {
-                string dll = Path.Combine(ProgramRunner.RepoDir, "stubs", "UpdateServer", "bin", new DirectoryInfo(ProgramRunner.BinDir).Parent.Name, "net10.0", "UpdateServer.dll");
-                process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" \"{folder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-                process.OutputDataReceived += (s, e) => { lock (output) { if (e.Data != null) output.Add(e.Data); } };
-                process.BeginOutputReadLine();
-                UpdaterInstall.WaitFor(() => Output.Contains("listening"), 20);
+                server = new StandIn("dotnet", $"\"{Path.Combine(StandIn.BuildOutput("stubs/UpdateServer", "net10.0"), "UpdateServer.dll")}\" \"{folder}\"", "listening");
             }
 
-            public List<string> Output
-            {
-                get { lock (output) { return output.ToList(); } }
-            }
+            public List<string> Output => server.Output;
 
             /// <summary>
             /// Puts an update zip and its checksum file under the root, the checksum made as the
@@ -104,10 +94,7 @@ namespace Security.Tests
                 File.WriteAllText(Path.Combine(folder, root, "DiscoveryAgentUpdate.hmacsha512"), $"2020.01.01.01 {new string('0', 128)}\n{version} {(matching ? checksum : new string('a', 128))}\n");
             }
 
-            public void Dispose()
-            {
-                try { process.Kill(); process.WaitForExit(5000); } catch (InvalidOperationException) { }
-            }
+            public void Dispose() => server.Dispose();
         }
     }
 }

@@ -71,6 +71,7 @@ app.MapPost("/api/ComplianceMonitor/ScanResult", (HttpContext context) =>
     return Results.Ok();
 });
 
+app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine("listening"));
 app.Run();
 return 0;
 

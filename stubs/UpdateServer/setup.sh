@@ -7,11 +7,12 @@ name=download.updates.example
 dir="$(cd "$(dirname "$0")" && pwd)/certs"
 mkdir -p "$dir" && cd "$dir"
 if [ ! -f server.pem ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Update Server Stand-in CA" -keyout ca.key -out ca.pem
+  # A name of its own for each CA, so that CAs made by other checkouts stay trusted beside it.
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Update Server Stand-in CA $(openssl rand -hex 4)" -keyout ca.key -out ca.pem
   openssl req -newkey rsa:2048 -nodes -subj "/CN=$name" -keyout server.key -out server.csr
   printf 'subjectAltName=DNS:%s\nextendedKeyUsage=serverAuth\n' "$name" > server.ext
   openssl x509 -req -in server.csr -CA ca.pem -CAkey ca.key -CAcreateserial -days 825 -extfile server.ext -out server.pem
 fi
-cp ca.pem /usr/local/share/ca-certificates/update-server-stand-in.crt
+cp ca.pem "/usr/local/share/ca-certificates/update-server-stand-in-$(openssl x509 -in ca.pem -noout -hash).crt"
 update-ca-certificates
 grep -q "[[:space:]]$name\$" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts
