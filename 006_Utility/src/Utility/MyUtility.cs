@@ -30,7 +30,6 @@ namespace Utility
             int index = Array.FindIndex(args, a => string.Equals(a, name, StringComparison.OrdinalIgnoreCase));
             return index >= 0 && index + 1 < args.Length ? args[index + 1] : defaultValue;
         }
-    
 
         /// <summary>
         /// Deletes the file if it is there; errors are ignored.
