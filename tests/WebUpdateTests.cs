@@ -19,10 +19,7 @@ namespace Security.Tests
             using (var install = new UpdaterInstall("dev-42"))
             {
                 server.Publish("updates/inspector", "2026.09.01.01", matching: true);
-                File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
-                install.Start();
-
-                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                RequestWebUpdate(install);
                 Assert.Equal("updated", File.ReadAllText(Path.Combine(install.Updater, "marker.txt")).Trim());
                 Assert.Contains("installing update 2026.09.01.01", install.Read(install.UpdateLog));
                 Assert.False(File.Exists(Path.Combine(install.Updater, "DiscoveryAgentUpdate.zip")));
@@ -38,10 +35,7 @@ namespace Security.Tests
             using (var install = new UpdaterInstall())
             {
                 server.Publish("updates/inspector", "2026.09.01.01", matching: false);
-                File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
-                install.Start();
-
-                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                RequestWebUpdate(install);
                 Assert.Contains("Update Failed. Chksums do not match.", install.Read(install.UpdateLog));
                 Assert.DoesNotContain("Running update script...", install.Read(install.UpdateLog));
                 Assert.False(File.Exists(Path.Combine(install.Updater, "marker.txt")));
@@ -56,14 +50,21 @@ namespace Security.Tests
             {
                 server.Publish("beta", "2026.09.02.01", matching: true);
                 File.WriteAllText(Path.Combine(install.Bin, "usebeta.txt"), "");
-                File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
-                install.Start();
-
-                Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
+                RequestWebUpdate(install);
                 Assert.Contains("installing update 2026.09.02.01", install.Read(install.UpdateLog));
                 Assert.Contains(server.Output, l => l.StartsWith("GET /beta/DiscoveryAgentUpdate.zip?"));
                 Assert.Contains(server.Output, l => l.StartsWith("GET /beta/DiscoveryAgentUpdate.hmacsha512?"));
             }
+        }
+
+        /// <summary>
+        /// Writes updating.txt, starts the updater and waits until it has handled the request.
+        /// </summary>
+        private static void RequestWebUpdate(UpdaterInstall install)
+        {
+            File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
+            install.Start();
+            Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
         }
 
         private sealed class UpdateServer : IDisposable
