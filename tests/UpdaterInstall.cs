@@ -53,9 +53,9 @@ namespace Security.Tests
             }
         }
 
-        public void Start()
+        public void Start(string args = "")
         {
-            var info = new ProcessStartInfo("mono-service", $"-l:{LockFile} -d:{Updater} {Path.Combine(Updater, "DiscoveryAgentUpdater.exe")}")
+            var info = new ProcessStartInfo("mono-service", $"-l:{LockFile} -d:{Updater} {Path.Combine(Updater, "DiscoveryAgentUpdater.exe")} {args}")
             {
                 UseShellExecute = false,
             };

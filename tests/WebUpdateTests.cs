@@ -29,6 +29,19 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void TheDeviceIdSwitchOverridesMainCfg()
+        {
+            using (var server = new UpdateServer())
+            using (var install = new UpdaterInstall("dev-42"))
+            {
+                server.Publish("updates/inspector", "2026.09.01.01", matching: true);
+                RequestWebUpdate(install, "-deviceid over-7");
+                Assert.Contains(server.Output, l => l.StartsWith("GET /updates/inspector/DiscoveryAgentUpdate.zip?id=OVER-7&src=us&random="));
+                Assert.Contains(server.Output, l => l.StartsWith("GET /updates/inspector/DiscoveryAgentUpdate.hmacsha512?id=OVER-7&src=us&random="));
+            }
+        }
+
+        [Fact]
         public void AChecksumThatDoesNotMatchStopsTheUpdate()
         {
             using (var server = new UpdateServer())
@@ -60,10 +73,10 @@ namespace Security.Tests
         /// <summary>
         /// Writes updating.txt, starts the updater and waits until it has handled the request.
         /// </summary>
-        private static void RequestWebUpdate(UpdaterInstall install)
+        private static void RequestWebUpdate(UpdaterInstall install, string args = "")
         {
             File.WriteAllText(Path.Combine(install.Updater, "updating.txt"), "web");
-            install.Start();
+            install.Start(args);
             Assert.True(ProgramRunner.WaitFor(() => install.Read(install.UpdateLog).Contains("Removing request file..."), 90), install.Read(install.UpdateLog));
         }
 

@@ -1234,6 +1234,7 @@ namespace DiscoveryAgentUpdater
         {
             try
             {
+                if (Program.deviceIdOverride != "") return Program.deviceIdOverride.Trim().ToUpper();
                 string xml = File.ReadAllText(mainCfg);
                 string val = MyUtility.GetStringBetween(xml, "deviceid=", "\r").Trim().ToUpper();
                 return val;
