@@ -95,6 +95,8 @@ namespace NetworkDetectiveInspector.Service.ConnectorTransfer
             EndpointAddress myAddress = new EndpointAddress("https://" + hostname + "/remotewcf/ConnectorTransfer.svc");
             var cf = new ChannelFactory<IConnectorTransfer>(myBinding, myAddress);
             IConnectorTransfer client = cf.CreateChannel();
+            // The factory is closed with its channel, so closing the channel releases both.
+            ((IClientChannel)client).Closed += (sender, e) => cf.Close();
 
             return client;
             

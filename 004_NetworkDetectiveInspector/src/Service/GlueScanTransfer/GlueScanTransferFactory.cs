@@ -86,6 +86,8 @@ namespace NetworkDetectiveInspector.Service.GlueScanTransfer
             var cf = new ChannelFactory<IGlueScanTransfer>(myBinding, myAddress);
             // The channel opens on its first call.
             IGlueScanTransfer client = cf.CreateChannel();
+            // The factory is closed with its channel, so closing the channel releases both.
+            ((IClientChannel)client).Closed += (sender, e) => cf.Close();
 
             return client;
         }
