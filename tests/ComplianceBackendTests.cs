@@ -120,6 +120,10 @@ namespace Security.Tests
             Assert.Equal(SendScanDataResultType.BenchmarkUpdateRequired, result.ResultType);
             Assert.Equal(1, gone.Calls);
             Assert.Empty(delayer.Delays);
+
+            var silent = new FakeCommunicator(0);
+            Assert.Null(new Monitor(null, silent, null, new RecordingDelayer(), null, null).SendTheChanges("A1", Guid.NewGuid().ToString(), changes, DateTime.UtcNow));
+            Assert.Equal(1, silent.Calls);
         }
 
         /// <summary>
@@ -151,7 +155,7 @@ namespace Security.Tests
         }
 
         /// <summary>
-        /// Answers each send with the next status; -1 throws instead.
+        /// Answers each send with the next status; -1 throws instead, and 0 gives no response.
         /// </summary>
         private class FakeCommunicator : IComplianceMonitorCommunicator
         {
@@ -168,6 +172,10 @@ namespace Security.Tests
                 if (status < 0)
                 {
                     throw new System.Net.Http.HttpRequestException("connection refused");
+                }
+                if (status == 0)
+                {
+                    return null;
                 }
                 return new SendScanDataResultDto { StatusCode = status, ErrorMessage = "" };
             }

@@ -53,6 +53,29 @@ namespace Security.Tests
             }
         }
 
+        [Fact]
+        public void MigrationsAreAppliedInNumericOrder()
+        {
+            string folder = Path.Combine(ProgramRunner.BinDir, "SQLiteMigrations");
+            var added = Enumerable.Range(2, 9).Select(n => Path.Combine(folder, n + ".sql")).ToList();
+            try
+            {
+                // Each migration moves the version on by one, so only numeric order reaches 10.
+                added.ForEach(file => File.WriteAllText(file, $"UPDATE Meta SET Version = {Path.GetFileNameWithoutExtension(file)} WHERE Version = {int.Parse(Path.GetFileNameWithoutExtension(file)) - 1};"));
+                string workDir = ProgramRunner.NewTempDir();
+                Assert.Equal(0, ProgramRunner.Run(Exe, "-command", "clear", "-applianceId", "A1", "-workdir", workDir).ExitCode);
+                using (var storage = (SQLiteLocalStorage)OpenStorage(Path.Combine(workDir, "ComplianceMonitor"), "A1"))
+                {
+                    storage.SelfCheck();
+                    Assert.Equal(10, storage.GetVersion());
+                }
+            }
+            finally
+            {
+                added.ForEach(File.Delete);
+            }
+        }
+
         [Theory]
         [InlineData("-applianceId A1")]
         [InlineData("-command unknown -applianceId A1")]

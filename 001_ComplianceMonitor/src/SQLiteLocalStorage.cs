@@ -324,6 +324,7 @@ namespace ComplianceMonitor
             catch (Exception ex)
             {
                 logger.Error(ex, "Error when retrieving previously stored values.");
+                db.Close();
             }
             return previousResult;
         }
@@ -370,8 +371,8 @@ namespace ComplianceMonitor
 
         /// <summary>
         /// Creates the database from the template when the file is missing. It then applies every
-        /// migration whose file name is an integer above the stored version. Files with other names
-        /// are skipped.
+        /// migration whose file name is an integer above the stored version, in numeric order.
+        /// Files with other names are skipped.
         /// </summary>
         public void SelfCheck()
         {
@@ -401,7 +402,7 @@ namespace ComplianceMonitor
             var migrationExeDir = Path.Combine(dir2, migrationsFolder);
             // For example, "3.sql" parses as 3 and runs when Meta.Version is 2. "init.sql" does
             // not parse and is ignored.
-            foreach (string migrationFile in Directory.GetFiles(migrationExeDir))
+            foreach (string migrationFile in Directory.GetFiles(migrationExeDir).OrderBy(f => int.TryParse(Path.GetFileNameWithoutExtension(f), out int n) ? n : int.MinValue))
             {
                 var versionString = Path.GetFileNameWithoutExtension(migrationFile);
                 if (int.TryParse(versionString, out int version))

@@ -145,9 +145,9 @@ namespace ComplianceMonitor.Monitoring
 
         /// <summary>
         /// Makes up to MaximumRetries attempts and keeps retrying only while the result is Failed.
-        /// A null result from the mapper throws NullReferenceException at the loop check. An
-        /// exception during an attempt leaves the previous result in place, so that attempt counts
-        /// as Failed.
+        /// A null result from the mapper ends the loop and is returned, for the caller's null
+        /// check. An exception during an attempt leaves the previous result in place, so that
+        /// attempt counts as Failed.
         /// </summary>
         public virtual SendScanDataResult SendTheChanges(string applianceId, string benchmarkId, List<TheChange> theDifferences, DateTime timestamp)
         {
@@ -162,7 +162,7 @@ namespace ComplianceMonitor.Monitoring
                     };
             int retryingCount = 0;
             SendScanDataResult sendResult = new SendScanDataResult { ResultType = SendScanDataResultType.Failed };
-            while (retryingCount < MaximumRetries && sendResult.ResultType == SendScanDataResultType.Failed)
+            while (retryingCount < MaximumRetries && sendResult?.ResultType == SendScanDataResultType.Failed)
             {
                 try
                 {
@@ -173,7 +173,7 @@ namespace ComplianceMonitor.Monitoring
                 {
                     logger.Error(ex, "Error while sending {diffCount} difference data to the server.", theDifferences.Count);
                 }
-                if (sendResult.ResultType == SendScanDataResultType.Failed)
+                if (sendResult?.ResultType == SendScanDataResultType.Failed)
                 {
                     // Linear backoff plus jitter in milliseconds. Attempt n waits (n*10 + 0..9)
                     // seconds, so after attempt 2 the wait is 20 to 29 seconds. A delay also
