@@ -92,6 +92,27 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void EachRequestReleasesItsConnection()
+        {
+            using (var backend = new ComplianceBackend())
+            {
+                Guid id = Guid.NewGuid();
+                backend.WriteBenchmark(id.ToString(), "Windows11");
+                var communicator = new RestComplianceMonitorCommunicator(backend.Url, TestSettings.Encrypt(ComplianceBackend.PlainKey), new RestSharpFactoryForIRestClient());
+
+                Assert.True(communicator.Authorize("A1"));
+                Assert.NotNull(communicator.GetBenchmark("Windows11", null));
+                Assert.Equal(200, communicator.SendConfigurationData(new CMScanResultDto { ApplianceId = "A1", BenchmarkId = id, Rules = new List<CMScanResultRuleDto>(), Timestamp = DateTime.UtcNow }).StatusCode);
+
+                // Established connections to the backend's port: /proc/net/tcp lines whose remote
+                // address ends in the port (hex) and whose state is 01.
+                string remote = ":" + new Uri(backend.Url).Port.ToString("X4");
+                Func<int> open = () => System.IO.File.ReadAllLines("/proc/net/tcp").Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).Count(f => f[2].EndsWith(remote) && f[3] == "01");
+                Assert.True(ProgramRunner.WaitFor(() => open() == 0, 5), open() + " connections left open");
+            }
+        }
+
+        [Fact]
         public void SendTheChangesRetriesOnlyFailuresWithGrowingDelays()
         {
             var changes = new List<TheChange> { new TheChange { RuleId = Guid.NewGuid(), Value = "1", Timestamp = DateTime.UtcNow } };

@@ -56,7 +56,8 @@ namespace ComplianceMonitorCommunicator
             // The signature covers this exact serialized body, so it has to be the same string
             // that is sent.
             AddHmac(request, "POST", body);
-            RestResponse response = BuildClient().ExecuteAsync(request).GetAwaiter().GetResult();
+            using var client = BuildClient();
+            RestResponse response = client.ExecuteAsync(request).GetAwaiter().GetResult();
 
             // A 401 gets its own exception type so callers can tell a rejected key apart from a
             // network or server failure.
@@ -110,7 +111,8 @@ namespace ComplianceMonitorCommunicator
                     .AddUrlSegment("benchmarkType", benchmarkType);
             }
             AddHmac(request, "GET", "");
-            RestResponse response = BuildClient().ExecuteAsync(request).GetAwaiter().GetResult();
+            using var client = BuildClient();
+            RestResponse response = client.ExecuteAsync(request).GetAwaiter().GetResult();
 
             // Null means the rules the caller already holds are still current, not that the lookup
             // failed.
@@ -164,7 +166,8 @@ namespace ComplianceMonitorCommunicator
             string body = JsonSerializer.Serialize(configurationData, jsonOptions);
             request.AddBody(body, ContentType.Json);
             AddHmac(request, "POST", body);
-            RestResponse response = BuildClient().ExecuteAsync(request).GetAwaiter().GetResult();
+            using var client = BuildClient();
+            RestResponse response = client.ExecuteAsync(request).GetAwaiter().GetResult();
             SendScanDataResultDto result = new SendScanDataResultDto()
             {
                 StatusCode = (int)response.StatusCode,
@@ -181,7 +184,8 @@ namespace ComplianceMonitorCommunicator
         private void AddHmac(RestRequest request, string methodName, string body = "")
         {
             var unixSeconds = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var absoluteUri = BuildClient().BuildUri(request).AbsoluteUri;
+            using var client = BuildClient();
+            var absoluteUri = client.BuildUri(request).AbsoluteUri;
             // The URL is always signed in its https form, even when the base URL is http.
             absoluteUri = absoluteUri.Replace("http://", "https://");
             // The signature is computed over the decoded URL, so encoding differences in segment
@@ -202,7 +206,7 @@ namespace ComplianceMonitorCommunicator
 
         /// <summary>
         /// Builds a new client on every call so it picks up the current authenticator; before
-        /// Authorize has succeeded, that authenticator is null.
+        /// Authorize has succeeded, that authenticator is null. Callers dispose it after use.
         /// </summary>
         private IRestClient BuildClient()
         {
