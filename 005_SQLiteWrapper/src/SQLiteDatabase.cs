@@ -100,14 +100,14 @@ namespace SQLiteWrapper
 
         public int ExecuteNonQuery(string sql)
         {
-            SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
+            using SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
             mycommand.CommandText = sql;
             return ExecuteNonQueryCommand(mycommand);
         }
 
         /// <summary>
-        /// Retries up to insertRetries (5) times, 2 seconds apart, only when the message says the
-        /// file is locked; any other error is rethrown.
+        /// Tries up to insertRetries (5) times, 2 seconds apart, only while the message says the
+        /// file is locked; any other error, or the lock on the last try, is rethrown.
         /// </summary>
         public int ExecuteNonQueryCommand(SQLiteCommand mycommand)
         {
@@ -127,7 +127,7 @@ namespace SQLiteWrapper
                 }
                 catch (Exception ex)
                 {
-                    if (ex.Message.ToLower().Contains("is locked"))
+                    if (ex.Message.ToLower().Contains("is locked") && retries < insertRetries - 1)
                     {
                         Thread.Sleep(2000);
                     }
@@ -140,8 +140,6 @@ namespace SQLiteWrapper
 
                 retries++;
             }
-            // After five locked attempts, about 10 seconds in all, this returns 0 instead of
-            // throwing, the same as a command that changed no rows.
             return inserted;
         }
 
@@ -150,7 +148,7 @@ namespace SQLiteWrapper
             string cols = "";
             string vals = "";
 
-            SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
+            using SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
 
             foreach (KeyValuePair<string, string> val in data)
             {
@@ -185,15 +183,15 @@ namespace SQLiteWrapper
         public int UpdateRows(string tableName, Dictionary<string, string> data, string where)
         {
             List<string> vals = new List<string>();
-            SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
+            using SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
 
             foreach (KeyValuePair<string, string> val in data)
             {
                 var cleanval = val.Key.ToString().Replace("\0", string.Empty);
                 vals.Add(string.Format("{0} = @{0}", cleanval, cleanval));
                 // Null characters are stripped from both names and values here; a null value
-                // throws on Replace.
-                mycommand.Parameters.Add(new SQLiteParameter("@" + cleanval, val.Value.Replace("\0", string.Empty) as object));
+                // is bound as NULL, as InsertRow does.
+                mycommand.Parameters.Add(new SQLiteParameter("@" + cleanval, val.Value?.Replace("\0", string.Empty) as object));
             }
 
             // The where text is inserted verbatim, so it must be valid SQL; an empty string gives
@@ -216,7 +214,7 @@ namespace SQLiteWrapper
             }
 
             DataTable data = new DataTable();
-            SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
+            using SQLiteCommand mycommand = new SQLiteCommand(sqlConnection);
             mycommand.CommandText = sql;
             SQLiteDataAdapter mAdapter = new SQLiteDataAdapter(mycommand);
             mAdapter.Fill(data);
@@ -232,9 +230,9 @@ namespace SQLiteWrapper
                 Open();
             }
 
-            SQLiteCommand mycommand = new SQLiteCommand(sqlConnection) { CommandText = sql };
-            // The reader is not disposed, so it stays open until it is collected.
-            SQLiteDataReader reader = mycommand.ExecuteReader();
+            using SQLiteCommand mycommand = new SQLiteCommand(sqlConnection) { CommandText = sql };
+            // The reader and command are disposed on return, so no statement stays open.
+            using SQLiteDataReader reader = mycommand.ExecuteReader();
 
             if (reader.Read())
             {
