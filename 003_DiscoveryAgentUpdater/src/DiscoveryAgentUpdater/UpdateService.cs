@@ -9,6 +9,7 @@ using Utility;
 using NetworkDetectiveInspector;
 using System.Diagnostics;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Win32;
 
@@ -40,14 +41,14 @@ namespace DiscoveryAgentUpdater
                 }
 
                 // display version and exit
-                if (Environment.CommandLine.Contains("-v"))
+                if (args.Contains("-v"))
                 {
                     Console.WriteLine(NetworkDetectiveInspector.Version.version);
                     Environment.Exit(0);
                 }
 
                 // handle service install/remove
-                if (Environment.CommandLine.Contains("-install"))
+                if (args.Contains("-install"))
                 {
                     // install service, if not already installed
                     if (!ServiceCheck())
@@ -62,7 +63,7 @@ namespace DiscoveryAgentUpdater
                     }
                     Environment.Exit(0);
                 }
-                else if (Environment.CommandLine.Contains("-remove") || Environment.CommandLine.Contains("-uninstall"))
+                else if (args.Contains("-remove") || args.Contains("-uninstall"))
                 {
                     // uninstall, if found running
                     if (ServiceCheck())
@@ -79,20 +80,20 @@ namespace DiscoveryAgentUpdater
                     }
                     Environment.Exit(0);
                 }
-                else if (Environment.CommandLine.Contains("-start"))
+                else if (args.Contains("-start"))
                 {
                     if (!ServiceCheck())
                     {
                         Console.WriteLine("Service is not installed.");
                     } else
                     {
-                        ServiceUtility.ServiceStart(serviceName, 10000);
-                        Console.WriteLine("Service started.");
+                        string res = ServiceUtility.ServiceStart(serviceName, 10000);
+                        Console.WriteLine(res == "" ? "Service started." : res);
                     }
 
                     Environment.Exit(0);
                 }
-                else if (Environment.CommandLine.Contains("-stop"))
+                else if (args.Contains("-stop"))
                 {
                     if (!ServiceCheck())
                     {
@@ -100,13 +101,13 @@ namespace DiscoveryAgentUpdater
                     }
                     else
                     {
-                        ServiceUtility.ServiceStop(serviceName, 10000);
-                        Console.WriteLine("Service stopped.");
+                        string res = ServiceUtility.ServiceStop(serviceName, 10000);
+                        Console.WriteLine(res == "" ? "Service stopped." : res);
                     }
 
                     Environment.Exit(0);
                 }
-                else if (Environment.CommandLine.Contains("-restart"))
+                else if (args.Contains("-restart"))
                 {
                     if (!ServiceCheck())
                     {
@@ -114,13 +115,13 @@ namespace DiscoveryAgentUpdater
                     }
                     else
                     {
-                        ServiceUtility.ServiceRestart(serviceName, 10000);
-                        Console.WriteLine("Service restarted.");
+                        string res = ServiceUtility.ServiceRestart(serviceName, 10000);
+                        Console.WriteLine(res == "" ? "Service restarted." : res);
                     }
 
                     Environment.Exit(0);
                 }
-                else if (Environment.CommandLine.Contains("-status"))
+                else if (args.Contains("-status"))
                 {
                     if (!ServiceCheck())
                     {
@@ -388,7 +389,10 @@ namespace DiscoveryAgentUpdater
                     }
                 }
                 else
+                {
+                    CloseServiceHandle(sc_hndl);
                     return false;
+                }
             }
             else
                 return false;
@@ -433,7 +437,7 @@ namespace DiscoveryAgentUpdater
             return "";
         }
 
-        public static void ServiceRestart(string serviceName, int timeoutMilliseconds)
+        public static string ServiceRestart(string serviceName, int timeoutMilliseconds)
         {
             ServiceController service = new ServiceController(serviceName);
             try
@@ -442,7 +446,9 @@ namespace DiscoveryAgentUpdater
                 int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                service.Stop();
+                // a stopped service is only started
+                if (service.Status != ServiceControllerStatus.Stopped)
+                    service.Stop();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                 // count the rest of the timeout
@@ -452,7 +458,12 @@ namespace DiscoveryAgentUpdater
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+
+            return "";
         }
 
         public static string ServiceStatus(string serviceName)
@@ -494,7 +505,7 @@ namespace DiscoveryAgentUpdater
                 if (!enabled)
                     val = 4;
 
-                RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName, true);
+                using RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName, true);
                 k.SetValue("Start", val);
             }
             catch (Exception ex)
@@ -509,7 +520,7 @@ namespace DiscoveryAgentUpdater
         {
             try
             {
-                RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName, true);
+                using RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName, true);
                 if (k == null) return false;
 
                 object o = k.GetValue("Start");
@@ -538,7 +549,7 @@ namespace DiscoveryAgentUpdater
          Handles the work on both service and console modes.
         */
 
-        bool running = true;
+        volatile bool running = true;
         Log log;
 
         string updateFile = "DiscoveryAgentUpdate.zip";
@@ -562,10 +573,7 @@ namespace DiscoveryAgentUpdater
         {
             try
             {
-                // close log
-                log.Close();
-
-                // set run to false, so loop exits
+                // set run to false, so loop exits; the loop closes the log when it ends
                 running = false;
             }
             catch { }
@@ -687,6 +695,9 @@ namespace DiscoveryAgentUpdater
                 // we support a minimum of 2 second sleep
                 Thread.Sleep(2000);
             }
+
+            // close log
+            log.Close();
         }
 
         public string CheckForUpdate()
@@ -909,7 +920,7 @@ namespace DiscoveryAgentUpdater
             try
             {
                 // create process
-                Process p = new Process();
+                using Process p = new Process();
 
                 // disable shell execute
                 p.StartInfo.UseShellExecute = false;
@@ -964,9 +975,14 @@ namespace DiscoveryAgentUpdater
                 {
                     details.Add(line);
                 }
+                p.WaitForExit();
                 if (details.Count > 0)
                 {
                     return String.Join(Environment.NewLine, details.ToArray());
+                }
+                if (p.ExitCode != 0)
+                {
+                    err = $"Exit code: {p.ExitCode}";
                 }
             }
             catch (Exception ex)
