@@ -57,11 +57,11 @@ namespace Security.Tests
         public void MigrationsAreAppliedInNumericOrder()
         {
             string folder = Path.Combine(ProgramRunner.BinDir, "SQLiteMigrations");
-            var added = Enumerable.Range(2, 9).Select(n => Path.Combine(folder, n + ".sql")).ToList();
+            var versions = Enumerable.Range(2, 9).ToList();
             try
             {
                 // Each migration moves the version on by one, so only numeric order reaches 10.
-                added.ForEach(file => File.WriteAllText(file, $"UPDATE Meta SET Version = {Path.GetFileNameWithoutExtension(file)} WHERE Version = {int.Parse(Path.GetFileNameWithoutExtension(file)) - 1};"));
+                versions.ForEach(n => File.WriteAllText(Path.Combine(folder, n + ".sql"), $"UPDATE Meta SET Version = {n} WHERE Version = {n - 1};"));
                 string workDir = ProgramRunner.NewTempDir();
                 Assert.Equal(0, ProgramRunner.Run(Exe, "-command", "clear", "-applianceId", "A1", "-workdir", workDir).ExitCode);
                 using (var storage = (SQLiteLocalStorage)OpenStorage(Path.Combine(workDir, "ComplianceMonitor"), "A1"))
@@ -72,7 +72,7 @@ namespace Security.Tests
             }
             finally
             {
-                added.ForEach(File.Delete);
+                versions.ForEach(n => File.Delete(Path.Combine(folder, n + ".sql")));
             }
         }
 
